@@ -265,6 +265,8 @@ internal unsafe partial class Module1
     {
     }
 
+    internal static void delete(void* p) => free(p);
+
     internal static void* @new(UINT n, void* v) => v;
 
     internal static ATL.COleDateTime* bug(ATL.COleDateTime* a, int nYear, int nMonth, int nDay, int nHour, int nMin, int nSec)
@@ -496,7 +498,7 @@ internal unsafe partial class Module1
 
     internal static IPropertyDescription** bwv(ATL.ox* a) => (IPropertyDescription**)a;
 
-    internal static ATL.oy* bww(ATL.ox* a) => a->m_pObject;
+    internal static ATL.oy* bww(ATL.ox* a) => (ATL.oy*)a->m_pObject;
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool bwx(ATL.ox* a) => a->m_pObject == null;
@@ -618,9 +620,10 @@ internal unsafe partial class Module1
 	    if (bAllocNow != 0)
 	    {
             oz.CAssoc** result;
-		    // Saturates instead of wrapping: 1073741823 * 4 still fits in a uint, and anything
-		    // larger asks for uint.MaxValue bytes so it never gets a small buffer.
-		    UINT num = hashSize <= 1073741823u ? hashSize * 4u : uint.MaxValue;
+		    // Saturates instead of wrapping: a table of up to uint.MaxValue bytes of bucket
+		    // pointers is asked for as it is, and anything larger asks for uint.MaxValue bytes so
+		    // it never gets a small buffer.
+		    UINT num = hashSize <= uint.MaxValue / (UINT)sizeof(oz.CAssoc*) ? hashSize * (UINT)sizeof(oz.CAssoc*) : uint.MaxValue;
             result = (oz.CAssoc**)cjv(num);
             a->m_pHashTable = result;
 
@@ -628,7 +631,7 @@ internal unsafe partial class Module1
 			    AfxThrowInvalidArgException();
 
 		    // Every bucket starts out null, meaning empty.
-		    memset(a->m_pHashTable, 0, hashSize * 4u);
+		    memset(a->m_pHashTable, 0, hashSize * (UINT)sizeof(oz.CAssoc*));
 	    }
 
 	    // The size is recorded even when bAllocNow is 0 and m_pHashTable stays null.
@@ -782,7 +785,7 @@ internal unsafe partial class Module1
 
     internal static IEnumSTATPROPSTG* bzi(ATL.pt* a) => a->m_pObject;
 
-    internal static ATL.pu* bzk(ATL.pt* a) => a->m_pObject;
+    internal static ATL.pu* bzk(ATL.pt* a) => (ATL.pu*)a->m_pObject;
 
     internal static ATL.pm* bzl(ATL.pm* a)
     {

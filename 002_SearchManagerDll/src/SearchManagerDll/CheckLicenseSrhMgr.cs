@@ -11,6 +11,12 @@ namespace SearchManagerDll
         // --- クラック検知時のLicense Status制限値
         public const int STATUS_LIMIT_CRACKED = -1000;
 
+        public CheckLicense()
+        {
+            m_pLicSrhMgr = (CLicenseSrhMgr*)Module1.cjv((uint)sizeof(CLicenseSrhMgr));
+            Module1.memset(m_pLicSrhMgr, 0, (nuint)sizeof(CLicenseSrhMgr));
+        }
+
         // --- Finalizer
         ~CheckLicense()
         {
@@ -20,6 +26,15 @@ namespace SearchManagerDll
         private void DisposeManaged()
         {
             ReleaseLicenseData();
+        }
+
+        private void ReleaseLicenseData()
+        {
+            if (m_pLicSrhMgr != null)
+            {
+                Module1.delete(m_pLicSrhMgr);
+                m_pLicSrhMgr = null;
+            }
         }
 
         protected virtual void Dispose(bool disposing)
@@ -95,7 +110,7 @@ namespace SearchManagerDll
                 {
                     // The data is loaded lazily on first read. A failed load is not checked here,
                     // so the fields are read as they stand.
-                    if (!Module1.Lic_IsLoaded(m_pLicSrhMgr))
+                    if (!Module1.cao(m_pLicSrhMgr))
                     {
                         this.LoadLicenseData();
                     }
@@ -145,7 +160,7 @@ namespace SearchManagerDll
             {
                 if (m_pLicSrhMgr != null)
                 {
-                    if (!Module1.Lic_IsLoaded(m_pLicSrhMgr))
+                    if (!Module1.cao(m_pLicSrhMgr))
                     {
                         this.LoadLicenseData();
                     }

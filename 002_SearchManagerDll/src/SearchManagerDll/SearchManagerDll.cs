@@ -29,6 +29,61 @@ namespace SearchManagerDll {
         private readonly Hashtable m_ExcludeList;
         private readonly List<string> m_DefaultList;
 
+        public SystemProperty() {
+            m_PropertyList = new List<string>();
+            m_ExcludeList = new Hashtable();
+            m_DefaultList = new List<string>();
+            m_pObject = CreateObject(m_PropertyList, m_ExcludeList, m_DefaultList);
+        }
+
+        /// <summary>
+        /// A new native object holding every registered description under its canonical name;
+        /// the viewable names go to propertyList (and defaultList when shown by default), the
+        /// others to excludeList.
+        /// </summary>
+        internal static CCsSystemProperty* CreateObject(List<string> propertyList, Hashtable excludeList, List<string> defaultList) {
+            CCsSystemProperty* pObject = Module1.NewSystemProperty();
+            ATL.oq spList;
+            Module1.bwn(&spList);
+            if (Module1.PSEnumeratePropertyDescriptions(PROPDESC_ENUMFILTER.PDEF_ALL, Module1.bxk(Module1.bwp((ATL.ov*)&spList))) >= 0) {
+                IPropertyDescriptionList* pList = *Module1.bwp((ATL.ov*)&spList);
+                uint count = 0;
+                pList->GetCount(&count);
+                for (uint i = 0; i < count; i++) {
+                    ATL.os spDesc;
+                    Module1.bws(&spDesc);
+                    if (pList->GetAt(i, Module1.bxl(Module1.bwv((ATL.ox*)&spDesc))) >= 0) {
+                        IPropertyDescription* pDesc = Module1.bwu((ATL.ox*)&spDesc);
+                        char* lpszName;
+                        pDesc->GetCanonicalName(&lpszName);
+                        Module1.bxe(&pObject->m_mapProperty, lpszName, pDesc);
+                        string name = new string(lpszName);
+                        PROPDESC_TYPE_FLAGS typeFlags;
+                        PROPDESC_VIEW_FLAGS viewFlags;
+                        pDesc->GetTypeFlags(PROPDESC_TYPE_FLAGS.PDTF_MASK_ALL, &typeFlags);
+                        pDesc->GetViewFlags(&viewFlags);
+                        if (Module1.byk(typeFlags, PROPDESC_TYPE_FLAGS.PDTF_ISVIEWABLE) == 0) {
+                            excludeList[name] = name;
+                        } else {
+                            propertyList.Add(name);
+                            if (Module1.byk(viewFlags, PROPDESC_VIEW_FLAGS.PDVF_SHOWBYDEFAULT) != 0)
+                                defaultList.Add(name);
+                        }
+                    }
+                    Module1.bvl(&spDesc);
+                }
+            }
+            Module1.bvk(&spList);
+            return pObject;
+        }
+
+        void CleanUp() {
+            if (m_pObject != null) {
+                Module1.DeleteSystemProperty(m_pObject);
+                m_pObject = null;
+            }
+        }
+
         public int GetCount() {
             int count = this.m_PropertyList.Count;
             return count;

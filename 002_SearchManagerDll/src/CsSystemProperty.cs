@@ -1,0 +1,63 @@
+using System.Runtime.InteropServices;
+
+/// <summary>The native side of SystemProperty: the property descriptions by canonical name.</summary>
+[StructLayout(LayoutKind.Explicit)]
+internal struct CCsSystemProperty
+{
+    [FieldOffset(4)] internal oz m_mapProperty;
+}
+
+/// <summary>The XP variant; it shares CCsSystemProperty's layout.</summary>
+[StructLayout(LayoutKind.Explicit)]
+internal struct CCsSystemPropertyXP
+{
+    [FieldOffset(4)] internal oz m_mapProperty;
+}
+
+internal unsafe partial class Module1
+{
+    /// <summary>A new CCsSystemProperty with an empty map.</summary>
+    internal static CCsSystemProperty* NewSystemProperty()
+    {
+        CCsSystemProperty* a = (CCsSystemProperty*)cjv((uint)sizeof(CCsSystemProperty));
+        memset(a, 0, (nuint)sizeof(CCsSystemProperty));
+        ozConstruct(&a->m_mapProperty);
+        return a;
+    }
+
+    /// <summary>Releases every stored description and frees the object.</summary>
+    internal static void DeleteSystemProperty(CCsSystemProperty* a)
+    {
+        ozRemoveAll(&a->m_mapProperty);
+        delete(a);
+    }
+
+    internal static IPropertyDescription* bvt(CCsSystemProperty* a, char* lpszCanonicalName)
+    {
+        ATL.os* pValue = ozLookup(&a->m_mapProperty, lpszCanonicalName);
+        return pValue != null ? bwu((ATL.ox*)pValue) : null;
+    }
+
+    internal static PROPDESC_DISPLAYTYPE bvy(CCsSystemProperty* a, IPropertyDescription* pDesc)
+    {
+        PROPDESC_DISPLAYTYPE displayType = PROPDESC_DISPLAYTYPE.PDDT_STRING;
+        if (pDesc != null)
+            pDesc->GetDisplayType(&displayType);
+        return displayType;
+    }
+
+    internal static bool bvr(CCsSystemProperty* a, char* lpszCanonicalName)
+    {
+        return bvq(a, lpszCanonicalName) == PROPDESC_DISPLAYTYPE.PDDT_NUMBER;
+    }
+
+    /// <summary>The property's variant type; 0 (VT_EMPTY) when the name is unknown.</summary>
+    internal static int bwh(CCsSystemPropertyXP* a, char* lpszCanonicalName)
+    {
+        IPropertyDescription* pDesc = bvt((CCsSystemProperty*)a, lpszCanonicalName);
+        ushort vt = 0;
+        if (pDesc != null)
+            pDesc->GetPropertyType(&vt);
+        return vt;
+    }
+}
