@@ -19,8 +19,7 @@ internal unsafe partial class Module1
     /// <summary>A new CCsSystemProperty with an empty map.</summary>
     internal static CCsSystemProperty* NewSystemProperty()
     {
-        CCsSystemProperty* a = (CCsSystemProperty*)cjv((uint)sizeof(CCsSystemProperty));
-        memset(a, 0, (nuint)sizeof(CCsSystemProperty));
+        CCsSystemProperty* a = (CCsSystemProperty*)calloc(1, (nuint)sizeof(CCsSystemProperty));
         ozConstruct(&a->m_mapProperty);
         return a;
     }

@@ -14,6 +14,9 @@ internal unsafe partial class Module1
     internal static extern void* malloc(nuint _Size);
 
     [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+    internal static extern void* calloc(nuint _Count, nuint _Size);
+
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
     internal static extern void free(void* _Memory);
 
     // operator new and operator delete

@@ -88,8 +88,7 @@ internal unsafe partial class Module1
     {
         if (s_pStringMgr == null)
         {
-            s_pStringMgr = (IAtlStringMgr*)cjv((uint)sizeof(IAtlStringMgr));
-            memset(s_pStringMgr, 0, (nuint)sizeof(IAtlStringMgr));
+            s_pStringMgr = (IAtlStringMgr*)calloc(1, (nuint)sizeof(IAtlStringMgr));
             s_pStringMgr->unk.m_cRef = 1;
         }
         return s_pStringMgr;
@@ -118,9 +117,7 @@ internal unsafe partial class Module1
             AfxThrowInvalidArgException();
         if (nIndex >= a->m_nSize)
         {
-            uint nBytes = (uint)((nIndex + 1) * sizeof(ATL.er));
-            ATL.er* pNewData = (ATL.er*)cjv(nBytes);
-            memset(pNewData, 0, nBytes);
+            ATL.er* pNewData = (ATL.er*)calloc((nuint)(nIndex + 1), (nuint)sizeof(ATL.er));
             if (a->m_pData != null)
             {
                 memmove(pNewData, a->m_pData, (uint)(a->m_nSize * sizeof(ATL.er)));
@@ -170,8 +167,7 @@ internal unsafe partial class Module1
             return pValue;
         if (a->m_pHashTable == null)
             bxv(a, (uint)a->m_nHashTableSize, 1);
-        oz.CAssoc* pAssoc = (oz.CAssoc*)cjv((uint)sizeof(oz.CAssoc));
-        memset(pAssoc, 0, (nuint)sizeof(oz.CAssoc));
+        oz.CAssoc* pAssoc = (oz.CAssoc*)calloc(1, (nuint)sizeof(oz.CAssoc));
         bxy(pAssoc, key);
         pAssoc->nHashValue = ozHashKey(key) % (uint)a->m_nHashTableSize;
         pAssoc->pNext = a->m_pHashTable[pAssoc->nHashValue];

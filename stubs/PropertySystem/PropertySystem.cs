@@ -69,8 +69,7 @@ internal unsafe partial class Module1
 
     private static void* NewObject(int cb, delegate*<IUnknown*, void> pfnFinalRelease)
     {
-        IUnknown* p = (IUnknown*)cjv((uint)cb);
-        memset(p, 0, (nuint)cb);
+        IUnknown* p = (IUnknown*)calloc(1, (nuint)cb);
         p->m_cRef = 1;
         p->m_pfnFinalRelease = pfnFinalRelease;
         return p;

@@ -13,8 +13,7 @@ namespace SearchManagerDll
 
         public CheckLicense()
         {
-            m_pLicSrhMgr = (CLicenseSrhMgr*)Module1.cjv((uint)sizeof(CLicenseSrhMgr));
-            Module1.memset(m_pLicSrhMgr, 0, (nuint)sizeof(CLicenseSrhMgr));
+            m_pLicSrhMgr = (CLicenseSrhMgr*)Module1.calloc(1, (nuint)sizeof(CLicenseSrhMgr));
         }
 
         // --- Finalizer
