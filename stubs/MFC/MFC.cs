@@ -148,28 +148,38 @@ internal unsafe partial class Module1
         return nHash;
     }
 
+    /// <summary>GetAssocAt: the pair stored under key, or null; *pnHash gets key's bucket.</summary>
+    private static oz.CAssoc* ozGetAssocAt(oz* a, char* key, uint* pnHash)
+    {
+        *pnHash = ozHashKey(key) % (uint)a->m_nHashTableSize;
+        if (a->m_pHashTable == null)
+            return null;
+        for (oz.CAssoc* pAssoc = a->m_pHashTable[*pnHash]; pAssoc != null; pAssoc = pAssoc->pNext)
+            if (bxx(&pAssoc->pair.key, &key) != 0)
+                return pAssoc;
+        return null;
+    }
+
     /// <summary>The value stored under key, or null; never inserts.</summary>
     internal static ATL.os* ozLookup(oz* a, char* key)
     {
-        if (a->m_pHashTable == null)
-            return null;
-        for (oz.CAssoc* pAssoc = a->m_pHashTable[ozHashKey(key) % (uint)a->m_nHashTableSize]; pAssoc != null; pAssoc = pAssoc->pNext)
-            if (bxx(&pAssoc->pair.key, &key) != 0)
-                return &pAssoc->pair.value;
-        return null;
+        uint nHash;
+        oz.CAssoc* pAssoc = ozGetAssocAt(a, key, &nHash);
+        return pAssoc != null ? &pAssoc->pair.value : null;
     }
 
     /// <summary>operator[]: the value stored under key, inserted empty when missing.</summary>
     internal static ATL.os* bxs(oz* a, char* key)
     {
-        ATL.os* pValue = ozLookup(a, key);
-        if (pValue != null)
-            return pValue;
+        uint nHash;
+        oz.CAssoc* pAssoc = ozGetAssocAt(a, key, &nHash);
+        if (pAssoc != null)
+            return &pAssoc->pair.value;
         if (a->m_pHashTable == null)
             bxv(a, (uint)a->m_nHashTableSize, 1);
-        oz.CAssoc* pAssoc = (oz.CAssoc*)calloc(1, (nuint)sizeof(oz.CAssoc));
+        pAssoc = (oz.CAssoc*)calloc(1, (nuint)sizeof(oz.CAssoc));
         bxy(pAssoc, key);
-        pAssoc->nHashValue = ozHashKey(key) % (uint)a->m_nHashTableSize;
+        pAssoc->nHashValue = nHash;
         pAssoc->pNext = a->m_pHashTable[pAssoc->nHashValue];
         a->m_pHashTable[pAssoc->nHashValue] = pAssoc;
         a->m_nCount++;
