@@ -22,6 +22,8 @@ public class SystemSettingTests
         saved.SearchManagerList.Add(Pair("Parts", "/data/src", "/data/work"));
         saved.AppMode = eAppMode.eManage;
         saved.FileSaerch.Add(".sldprt");
+        saved.ChangeReadOnlyCheckout = false;
+        saved.ExecSWReference = true;
         Assert.True(SystemSetting.Save(saved, out errormsg), errormsg);
 
         var loaded = new SystemSetting();
@@ -37,6 +39,8 @@ public class SystemSettingTests
         copy.CopyData(loaded);
         Assert.True(copy.IsEqualSearchManagerFolderList(saved.SearchManagerList));
         Assert.Equal(new[] { ".sldprt" }, copy.FileSaerch);
+        Assert.False(copy.ChangeReadOnlyCheckout);
+        Assert.True(copy.ExecSWReference);
     }
 
     [Fact]
@@ -113,7 +117,8 @@ public class SystemSettingTests
     [InlineData("/w/src2", true)]        // only a common prefix
     public void CheckSearchManagerFolderPath(string folder, bool allowed)
     {
-        var pairs = new List<FOLDERPAIR> { Pair("p", "/w/src", "/w/work") };
+        // The second pair is search-only: its work folder stays null when loaded from a file.
+        var pairs = new List<FOLDERPAIR> { Pair("p", "/w/src", "/w/work"), Pair("s", "/s", null) };
         Assert.Equal(allowed, SystemSetting.CheckSearchManagerFolderPath(folder, pairs));
     }
 

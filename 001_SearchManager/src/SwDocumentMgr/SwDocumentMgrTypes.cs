@@ -44,8 +44,8 @@ namespace SwDocumentMgr
         /// Returned by Save and SaveAs; zero means success.
         /// </summary>
         swDmDocumentSaveErrorNone = 0,
-        swDmDocumentSaveErrorReadOnly = 1,
-        swDmDocumentSaveErrorFail = 2
+        swDmDocumentSaveErrorReadOnly = 2,
+        swDmDocumentSaveErrorFail = 1
     }
 
     /// <summary>Ȍ</summary>

@@ -167,9 +167,11 @@ namespace SearchManager.ManageData
             this.AppMode = src.AppMode;
             this.NotChangeTimeSWRef = src.NotChangeTimeSWRef;
             this.ShowCheckinComment = src.ShowCheckinComment;
+            this.ChangeReadOnlyCheckout = src.ChangeReadOnlyCheckout;
             this.ExcludeHiddenFile = src.ExcludeHiddenFile;
             this.ExcludeSystemFile = src.ExcludeSystemFile;
             this.MinSearchTime = src.MinSearchTime;
+            this.ExecSWReference = src.ExecSWReference;
             return;
         }
 
@@ -269,7 +271,7 @@ namespace SearchManager.ManageData
                     {
                         return false;
                     }
-                    if (string.Compare(path, pair.WorkFolder.TrimEnd('\\'), true) == 0)
+                    if (string.Compare(path, pair.WorkFolder?.TrimEnd('\\'), true) == 0)
                     {
                         return false;
                     }
