@@ -81,8 +81,8 @@ namespace SearchManager.Core
 			{
                 using (var cm = new SQLiteCommand(connection))
 				{
-					// Returns -1 when the path is absent or the query throws, so callers cannot
-					// tell the two apart.
+					// Returns -1 when the path is absent or the query throws; only a throw sets
+					// errormsg.
 					cm.CommandText = "SELECT ID FROM MASTER WHERE PATH=@path";
 					cm.Parameters.Add(new SQLiteParameter("path", filepath));
 					using (var dr = cm.ExecuteReader())
@@ -405,11 +405,13 @@ namespace SearchManager.Core
 				lock (this)
 				{
 					//マスターファイルのレコードを削除
+					errormsg = string.Empty;
 					int file = GetMasterID(filepath);
 					if (file < 0)
 					{
-						// A path that was never stored counts as already removed.
-						return true;
+						// A path that was never stored counts as already removed; a failed lookup
+						// does not.
+						return String.IsNullOrEmpty(errormsg);
 					}
                     using (var cm1 = new SQLiteCommand(connection))
 					{

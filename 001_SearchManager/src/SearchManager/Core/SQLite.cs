@@ -86,7 +86,12 @@ namespace SearchManager.Core
 		/// </summary>
 		public static void StopTimer()
 		{
-			if( timer != null ) timer.Dispose();
+			if( timer != null ) {
+				// Wait for a running callback, so its failed entries are requeued before the flush.
+				using( ManualResetEvent done = new ManualResetEvent( false ) ) {
+					if( timer.Dispose( done ) ) done.WaitOne();
+				}
+			}
 			timer = null;
 			// Flush after the timer is gone so pending entries are written before shutdown.
 			UpdateNow();
@@ -217,7 +222,8 @@ namespace SearchManager.Core
 			// --------------------------------------------
 			if( copylist.Count > 0 ) {
 				lock(((System.Collections.ICollection)datalist).SyncRoot) {
-					datalist.AddRange( copylist );
+					// Ahead of entries queued during the flush, so the queue keeps its order.
+					datalist.InsertRange( 0, copylist );
 				}
 			}
 		}

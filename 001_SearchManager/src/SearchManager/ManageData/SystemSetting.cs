@@ -477,11 +477,14 @@ namespace SearchManager.ManageData
                         syssetting.InitProperty(Resources.SEARCHMGR_CHECKOUTPC);
                         syssetting.InitProperty(Resources.SEARCHMGR_CHECKOUTUSER);
                         syssetting.InitProperty(Resources.SEARCHMGR_COMMENT);
-                        // Settings with no mode, or whose version string compares below
-                        // VERSION_ADD_APPMODE, get a mode derived from the folder pairs. The
-                        // comparison is a string comparison, not a numeric version comparison.
+                        // Settings with no mode, or whose version is below VERSION_ADD_APPMODE,
+                        // get a mode derived from the folder pairs. A plain version is compared as
+                        // numbers, so 10.0.0.0 is above 2.0.0.0; any other text as a string.
+                        System.Version version;
                         if ((syssetting.AppMode == eAppMode.eNone) ||
-                            (string.Compare(syssetting.Version, VERSION_ADD_APPMODE) < 0))
+                            (System.Version.TryParse(syssetting.Version, out version) ?
+                                version < new System.Version(VERSION_ADD_APPMODE) :
+                                string.Compare(syssetting.Version, VERSION_ADD_APPMODE) < 0))
                         {
                             syssetting.InitAppMode();
                         }
