@@ -4,14 +4,14 @@ using System.Runtime.InteropServices;
 [StructLayout(LayoutKind.Explicit)]
 internal struct CCsSystemProperty
 {
-    [FieldOffset(4)] internal oz m_mapProperty;
+    [FieldOffset(4)] internal CMap m_mapProperty;
 }
 
 /// <summary>The XP variant; it shares CCsSystemProperty's layout.</summary>
 [StructLayout(LayoutKind.Explicit)]
 internal struct CCsSystemPropertyXP
 {
-    [FieldOffset(4)] internal oz m_mapProperty;
+    [FieldOffset(4)] internal CMap m_mapProperty;
 }
 
 internal unsafe partial class Module1
@@ -20,24 +20,24 @@ internal unsafe partial class Module1
     internal static CCsSystemProperty* NewSystemProperty()
     {
         CCsSystemProperty* a = (CCsSystemProperty*)calloc(1, (nuint)sizeof(CCsSystemProperty));
-        ozConstruct(&a->m_mapProperty);
+        Construct(&a->m_mapProperty);
         return a;
     }
 
     /// <summary>Releases every stored description and frees the object.</summary>
     internal static void DeleteSystemProperty(CCsSystemProperty* a)
     {
-        ozRemoveAll(&a->m_mapProperty);
+        RemoveAll(&a->m_mapProperty);
         delete(a);
     }
 
-    internal static IPropertyDescription* bvt(CCsSystemProperty* a, char* lpszCanonicalName)
+    internal static IPropertyDescription* GetDescription(CCsSystemProperty* a, char* lpszCanonicalName)
     {
-        ATL.os* pValue = ozLookup(&a->m_mapProperty, lpszCanonicalName);
-        return pValue != null ? bwu((ATL.ox*)pValue) : null;
+        ATL.CComPtr<IPropertyDescription>* pValue = Lookup(&a->m_mapProperty, lpszCanonicalName);
+        return pValue != null ? GetInterface((ATL.CComPtrBase<IPropertyDescription>*)pValue) : null;
     }
 
-    internal static PROPDESC_DISPLAYTYPE bvy(CCsSystemProperty* a, IPropertyDescription* pDesc)
+    internal static PROPDESC_DISPLAYTYPE GetDisplayType(CCsSystemProperty* a, IPropertyDescription* pDesc)
     {
         PROPDESC_DISPLAYTYPE displayType = PROPDESC_DISPLAYTYPE.PDDT_STRING;
         if (pDesc != null)
@@ -45,15 +45,15 @@ internal unsafe partial class Module1
         return displayType;
     }
 
-    internal static bool bvr(CCsSystemProperty* a, char* lpszCanonicalName)
+    internal static bool IsNumeric(CCsSystemProperty* a, char* lpszCanonicalName)
     {
-        return bvq(a, lpszCanonicalName) == PROPDESC_DISPLAYTYPE.PDDT_NUMBER;
+        return GetDisplayType(a, lpszCanonicalName) == PROPDESC_DISPLAYTYPE.PDDT_NUMBER;
     }
 
     /// <summary>The property's variant type; 0 (VT_EMPTY) when the name is unknown.</summary>
-    internal static int bwh(CCsSystemPropertyXP* a, char* lpszCanonicalName)
+    internal static int GetPropertyType(CCsSystemPropertyXP* a, char* lpszCanonicalName)
     {
-        IPropertyDescription* pDesc = bvt((CCsSystemProperty*)a, lpszCanonicalName);
+        IPropertyDescription* pDesc = GetDescription((CCsSystemProperty*)a, lpszCanonicalName);
         ushort vt = 0;
         if (pDesc != null)
             pDesc->GetPropertyType(&vt);

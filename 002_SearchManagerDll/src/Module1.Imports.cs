@@ -20,9 +20,9 @@ internal unsafe partial class Module1
     internal static extern void free(void* _Memory);
 
     // operator new and operator delete
-    internal static void* cjv(UINT n) => malloc(n);
+    internal static void* @new(UINT n) => malloc(n);
 
-    internal static void cig(void* p) => free(p);
+    internal static void delete(void* p) => free(p);
 
     [DllImport("kernel32.dll")]
     internal static extern int FreeLibrary(void* hLibModule);

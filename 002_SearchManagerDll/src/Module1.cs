@@ -6,86 +6,78 @@ using UINT = System.UInt32;
 
 internal unsafe partial class Module1
 {
-    internal static uint bsh(std.ni* a)
+    internal static uint max_size(std.vector* a)
     {
-        // The std.hy member at byte offset 12 of std.ni is the argument here; bsm, bsn, bts and
-        // btu pass the same address to their copy helpers.
-        return bdt((std.hy*)((nint)a + 12));
+        // The std.allocator member at byte offset 12 of std.vector is the argument here; _Umove,
+        // _Ucopy and _Ucopy_const pass the same address to their copy helpers.
+        return max_size((std.allocator*)((nint)a + 12));
     }
 
-    internal static uint bsi(std.ni* a, uint _Count)
+    internal static uint _Grow_to(std.vector* a, uint _Count)
     {
-        uint _Ncap;
-        _Ncap = bsg(a);
+        uint _Ncap = capacity(a);
         // did the required capacity wraparound?
-        _Ncap = bsh(a) - _Ncap / 2 < _Ncap ? 0 : _Ncap + _Ncap / 2;
-        // If adding half the capacity would pass the bsh limit, the line above leaves _Ncap at 0,
-        // so the result falls back to exactly _Count. Example: capacity 10 gives 15, and a request
-        // for 20 then gives 20.
+        _Ncap = max_size(a) - _Ncap / 2 < _Ncap ? 0 : _Ncap + _Ncap / 2;
+        // If adding half the capacity would pass the max_size limit, the line above leaves _Ncap
+        // at 0, so the result falls back to exactly _Count. Example: capacity 10 gives 15, and a
+        // request for 20 then gives 20.
         if (_Ncap < _Count)
             _Ncap = _Count; // grow by 50% or at least to _Count
 
         return _Ncap;
     }
 
-    internal static void bsk(std.ni* a, char* b, char* h)
+    internal static void _Destroy(std.vector* a, char* _First, char* _Last)
     {
     }
 
-    internal static char* bsm(std.ni* a, char* _First, char* _Last, char* _Ptr)
+    internal static char* _Umove(std.vector* a, char* _First, char* _Last, char* _Ptr)
     {
-        char* n;
-        n = bst(_First, _Last, _Ptr, (std.hy*)((nint)a + 12));
-        return n;
+        return _Uninitialized_move(_First, _Last, _Ptr, (std.allocator*)((nint)a + 12));
     }
 
-    internal static char* bsn(std.ni* a, std.lq _First, std.lq _Last, char* _Ptr)
+    internal static char* _Ucopy(std.vector* a, std._String_iterator _First, std._String_iterator _Last, char* _Ptr)
     {
-        char* n;
-        n = bsu(_First, _Last, _Ptr, (std.hy*)((nint)a + 12));
-        return n;
+        return _Uninitialized_copy(_First, _Last, _Ptr, (std.allocator*)((nint)a + 12));
     }
 
-    internal static char* bst(char* _First, char* _Last,
-        char* _Dest, std.hy* _Al)
+    internal static char* _Uninitialized_move(char* _First, char* _Last,
+        char* _Dest, std.allocator* _Al)
     {
-        char* result;
-        std._Scalar_ptr_iterator_tag _Tag = brw(_First, _Dest);
-        result = bte(_First, _Last, _Dest, _Al,
-            btd(_First), _Tag);
-        return result;
+        std._Scalar_ptr_iterator_tag _Tag = _Ptr_cat(_First, _Dest);
+        return _Uninit_move(_First, _Last, _Dest, _Al,
+            _Val_type(_First), _Tag);
     }
 
     internal static char* bsv(char* _Src)
     {
-        char* _Iter = _Src;
-        return (_Iter);
+        return _Src;
     }
 
-    internal static void bsw(char* _First, char* _Mid, char* _Last,
+    internal static void _Rotate(char* _First, char* _Mid, char* _Last,
         std.random_access_iterator_tag _Data_cat)
     {
-        bti(_First, _Mid, _Last,
-            bth(_First),
-            btd(_First));
+        _Rotate(_First, _Mid, _Last,
+            _Dist_type(_First),
+            _Val_type(_First));
     }
 
-    internal static int btc(std.li* left, std.li* _Right)
+    internal static int Difference(std._String_const_iterator* left, std._String_const_iterator* _Right)
     {
-        bjj(left, _Right);
+        _Compat(left, _Right);
         // The pointer difference is in bytes and each element is a 2-byte char, so 10 bytes apart
         // gives 5.
         int _Ans = *(int*)left - *(int*)_Right;
         return (_Ans >> 1); // Bytewise to elementsize..
     }
 
-    internal static char* btd(char* _Ptr)
+    internal static char* _Val_type(char* _Ptr)
     {
         return null;
     }
 
-    internal static char* bte(char* _First, char* _Last,
-        char* _Dest, std.hy* _Al, char* _Al_val, std._Scalar_ptr_iterator_tag _Tag)
+    internal static char* _Uninit_move(char* _First, char* _Last,
+        char* _Dest, std.allocator* _Al, char* _Al_val, std._Scalar_ptr_iterator_tag _Tag)
     {
         // _Num counts chars, so memmove gets _Num * 2 bytes. memmove allows the ranges to overlap.
         // The result points just past the last char written, e.g. _Dest + 3 for 3 chars.
@@ -93,12 +85,12 @@ internal unsafe partial class Module1
         return (char*)((nint)memmove(_Dest, _First, _Num * 2) + _Num * 2);
     }
 
-    internal static std._Nonscalar_ptr_iterator_tag btf(std.lq* a, char** b)
+    internal static std._Nonscalar_ptr_iterator_tag _Ptr_cat(std._String_iterator* a, char** b)
     {
         return default;
     }
 
-    internal static int* bth(char* a)
+    internal static int* _Dist_type(char* a)
     {
         return null;
     }
@@ -107,7 +99,7 @@ internal unsafe partial class Module1
     /// Rotates [_First, _Last) so that _Mid becomes the first element, by walking gcd(length,
     /// shift) cycles with stride _Shift.
     /// </summary>
-    internal static void bti(char* _First, char* _Mid, char* _Last,
+    internal static void _Rotate(char* _First, char* _Mid, char* _Last,
         int* _Off, char* _First_arg)
     {
         int _Shift = (int)(_Mid - _First);
@@ -132,7 +124,7 @@ internal unsafe partial class Module1
                 char* _Next1 = _Next + _Shift == _Last ? _First : _Next + _Shift;
                 while (true)
                 {
-                    btq(_Next, _Next1);
+                    iter_swap(_Next, _Next1);
                     _Next = _Next1;
                     // Step forward by _Shift and wrap past _Last back toward _First. The cycle
                     // ends on returning to _Hole.
@@ -146,62 +138,57 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void btj(char* _First, char* _Last, int* _Off,
+    internal static void _Distance2(char* _First, char* _Last, int* _Off,
         std.random_access_iterator_tag _Wrap)
     {
         *_Off = *_Off + (int)(_Last - _First);
     }
 
-    internal static void btk(char** _Where, int _Off,
+    internal static void _Advance(char** _Where, int _Off,
         std.random_access_iterator_tag _Wrap)
     {
         *(int*)_Where = *(int*)_Where + _Off * 2;
     }
 
-    internal static std.lq* btn(std.lq* a)
+    internal static std._String_iterator* Increment(std._String_iterator* a)
     {
-        biy((std.li*)a);
+        Increment((std._String_const_iterator*)a);
         return a;
     }
 
-    internal static void bto(std.hy* _Alval, char* _Pdest, char* _Src)
+    internal static void _Cons_val(std.allocator* _Alval, char* _Pdest, char* _Src)
     {
-        btx(_Alval, _Pdest, btw(_Src));
+        construct(_Alval, _Pdest, forward(_Src));
     }
 
-    internal static void btp(std.hy* _Alval, char* _Pdest)
+    internal static void _Dest_val(std.allocator* _Alval, char* _Pdest)
     {
-        btv(_Alval, _Pdest);
+        destroy(_Alval, _Pdest);
     }
 
-    internal static void btq(char* _Left, char* _Right)
+    internal static void iter_swap(char* _Left, char* _Right)
     {
-        bty(_Left, _Right);
+        swap(_Left, _Right);
     }
 
-    internal static char* bts(std.ni* a, char* _First, char* _Last, char* _Ptr)
+    internal static char* _Ucopy_const(std.vector* a, char* _First, char* _Last, char* _Ptr)
     {
-        char* n;
-        n = bua(_First, _Last, _Ptr, (std.hy*)((nint)a + 12));
-        return n;
+        return _Uninitialized_copy_const(_First, _Last, _Ptr, (std.allocator*)((nint)a + 12));
     }
 
-    internal static char* btu(std.ni* a, char* _First, char* _Last, char* _Ptr)
+    internal static char* _Ucopy(std.vector* a, char* _First, char* _Last, char* _Ptr)
     {
-        char* n;
-        n = buc(_First, _Last, _Ptr, (std.hy*)((nint)a + 12));
-        return n;
+        return _Uninitialized_copy(_First, _Last, _Ptr, (std.allocator*)((nint)a + 12));
     }
 
-    internal static void btv(std.hy* pVoid, char* _Ptr)
+    internal static void destroy(std.allocator* pVoid, char* _Ptr)
     {
-        ben(_Ptr);
+        _Destroy(_Ptr);
     }
 
-    internal static char* btw(char* _Arg)
+    internal static char* forward(char* _Arg)
     {
-        char* result = _Arg;
-        return result;
+        return _Arg;
     }
 
     internal static void btz(char* _First, char* _Last, uint* _Off,
@@ -210,13 +197,11 @@ internal unsafe partial class Module1
         *(int*)_Off = *(int*)_Off + (int)(_Last - _First);
     }
 
-    internal static char* bua(char* _First, char* _Last,
-        char* _Dest, std.hy* _Al)
+    internal static char* _Uninitialized_copy_const(char* _First, char* _Last,
+        char* _Dest, std.allocator* _Al)
     {
-        char* result;
-        result = bue(_First, _Last, _Dest, _Al,
-            clf(_First, _Dest));
-        return result;
+        return _Uninit_copy_const(_First, _Last, _Dest, _Al,
+            _Ptr_cat_const(_First, _Dest));
     }
 
     internal static void bub(char* _First, char* _Last, uint* _Off,
@@ -225,13 +210,11 @@ internal unsafe partial class Module1
         *(int*)_Off = *(int*)_Off + (int)(_Last - _First);
     }
 
-    internal static char* buc(char* _First, char* _Last,
-        char* _Dest, std.hy* _Al)
+    internal static char* _Uninitialized_copy(char* _First, char* _Last,
+        char* _Dest, std.allocator* _Al)
     {
-        char* result;
-        result = buf(_First, _Last, _Dest, _Al,
-               brw(_First, _Dest));
-        return result;
+        return _Uninit_copy(_First, _Last, _Dest, _Al,
+               _Ptr_cat(_First, _Dest));
     }
 
     internal static char* bud(char* _Iter)
@@ -239,23 +222,22 @@ internal unsafe partial class Module1
         return _Iter;
     }
 
-    internal static std._Scalar_ptr_iterator_tag clf(char* a, char* b)
+    internal static std._Scalar_ptr_iterator_tag _Ptr_cat_const(char* a, char* b)
     {
-        std._Scalar_ptr_iterator_tag whatever = default;
-        return whatever;
+        return default;
     }
 
-    internal static char* bue(char* _First, char* _Last,
-        char* _Dest, std.hy* _Al, std._Scalar_ptr_iterator_tag _Tag)
+    internal static char* _Uninit_copy_const(char* _First, char* _Last,
+        char* _Dest, std.allocator* _Al, std._Scalar_ptr_iterator_tag _Tag)
     {
-        // Same as bte: the byte count is twice the char count, and the return value is the end of
-        // the destination.
+        // Same as _Uninit_move: the byte count is twice the char count, and the return value is
+        // the end of the destination.
         UINT _Num = (UINT)(_Last - _First);
         return (char*)((nint)memmove(_Dest, _First, _Num * 2) + _Num * 2);
     }
 
-    internal static char* buf(char* _First, char* _Last,
-        char* _Dest, std.hy* _Al, std._Scalar_ptr_iterator_tag _Tag)
+    internal static char* _Uninit_copy(char* _First, char* _Last,
+        char* _Dest, std.allocator* _Al, std._Scalar_ptr_iterator_tag _Tag)
     {
         UINT _Num = (UINT)(_Last - _First);
         return (char*)((nint)memmove(_Dest, _First, _Num * 2) + _Num * 2);
@@ -265,66 +247,64 @@ internal unsafe partial class Module1
     {
     }
 
-    internal static void delete(void* p) => free(p);
-
     internal static void* @new(UINT n, void* v) => v;
 
-    internal static ATL.COleDateTime* bug(ATL.COleDateTime* a, int nYear, int nMonth, int nDay, int nHour, int nMin, int nSec)
+    internal static ATL.COleDateTime* Construct(ATL.COleDateTime* a, int nYear, int nMonth, int nDay, int nHour, int nMin, int nSec)
     {
-        buk(a, nYear, nMonth, nDay, nHour, nMin, nSec);
+        SetDateTime(a, nYear, nMonth, nDay, nHour, nMin, nSec);
         return a;
     }
 
-    internal static BOOL buh(ATL.COleDateTime* a, int nHour, int nMin, int nSec)
+    internal static BOOL SetTime(ATL.COleDateTime* a, int nHour, int nMin, int nSec)
     {
         // These fields are day zero of the OLE Automation date, so only the time fraction of m_dt
         // is set.
-        return buk(a, 1899, 12, 30, nHour, nMin, nSec);
+        return SetDateTime(a, 1899, 12, 30, nHour, nMin, nSec);
     }
 
-    internal static BOOL buj(ATL.COleDateTime* a, _SYSTEMTIME* systimeSrc)
+    internal static BOOL Assign(ATL.COleDateTime* a, _SYSTEMTIME* systimeSrc)
     {
-        return bui(systimeSrc, (double*)a);
+        return AtlConvertSystemTimeToVariantTime(systimeSrc, (double*)a);
     }
 
-    internal static BOOL bul(ATL.COleDateTime* a, int nYear, int nMonth, int nDay)
+    internal static BOOL SetDate(ATL.COleDateTime* a, int nYear, int nMonth, int nDay)
     {
-        return buk(a, nYear, nMonth, nDay, 0, 0, 0);
+        return SetDateTime(a, nYear, nMonth, nDay, 0, 0, 0);
     }
 
-    internal static ATL.COleDateTime* bug(ATL.COleDateTime* a)
+    internal static ATL.COleDateTime* Construct(ATL.COleDateTime* a)
     {
         a->m_dt = 0;
         a->m_status = ATL.COleDateTime.DateTimeStatus.valid;
         return a;
     }
 
-    internal static void bun(COleCurrency* a, COleCurrency.CurrencyStatus status)
+    internal static void SetStatus(COleCurrency* a, COleCurrency.CurrencyStatus status)
     {
         a->m_status = status;
     }
 
-    internal static double bup(ATL.COleDateTime* a)
+    internal static double GetDATE(ATL.COleDateTime* a)
     {
         return a->m_dt;
     }
 
-    internal static COleVariant* bum(COleVariant* a, ATL.COleDateTime* timeSrc)
+    internal static COleVariant* Construct(COleVariant* a, ATL.COleDateTime* timeSrc)
     {
         // vt must match the union member written below. 7 is VT_DATE, paired with date.
         a->vt = 7;
-        a->date = bup(timeSrc);
+        a->date = GetDATE(timeSrc);
         return a;
     }
 
-	internal static ATL.COleDateTime* bug(ATL.COleDateTime* a, double dtSrc)
+	internal static ATL.COleDateTime* Construct(ATL.COleDateTime* a, double dtSrc)
 	{
 	    a->m_dt = dtSrc;
 		a->m_status = ATL.COleDateTime.DateTimeStatus.valid;
 		return a;
 	}
 
-	internal static COleVariant* bum(COleVariant* a, double dblSrc)
+	internal static COleVariant* Construct(COleVariant* a, double dblSrc)
 	{
 	    // VT_R8 matches dblVal.
 	    a->vt = 5;
@@ -332,7 +312,7 @@ internal unsafe partial class Module1
 		return a;
 	}
 
-	internal static COleVariant* bum(COleVariant* a, float fltSrc)
+	internal static COleVariant* Construct(COleVariant* a, float fltSrc)
 	{
 	    // VT_R4 matches fltVal.
 	    a->vt = 4;
@@ -340,7 +320,7 @@ internal unsafe partial class Module1
 		return a;
 	}
 
-	internal static COleVariant* bum(COleVariant* a, byte nSrc)
+	internal static COleVariant* Construct(COleVariant* a, byte nSrc)
 	{
 	    // VT_UI1 matches bVal.
 	    a->vt = 17;
@@ -348,22 +328,22 @@ internal unsafe partial class Module1
 		return a;
 	}
 
-	internal static void buq(COleVariant* a)
+	internal static void Destruct(COleVariant* a)
 	{
 		// VariantClear releases whatever the variant owns, so vt must still describe the stored
 		// value when this runs.
 		VariantClear((tagVARIANT*)a);
 	}
 
-	internal static COleVariant* bum(COleVariant* a)
+	internal static COleVariant* Construct(COleVariant* a)
 	{
 		AfxVariantInit((tagVARIANT*)a);
 		return a;
 	}
 
-	internal static char** bur(ATL.CComBSTR* a) { return &a->m_str; }
+	internal static char** AddressOf(ATL.CComBSTR* a) { return &a->m_str; }
 
-	internal static ATL.CComBSTR* bus(ATL.CComBSTR* a)
+	internal static ATL.CComBSTR* Construct(ATL.CComBSTR* a)
 	{
 	    a->m_str = null;
 		return a;
@@ -374,7 +354,7 @@ internal unsafe partial class Module1
 		return FormatMessageW(dwFlags, lpSource, dwMessageId, dwLanguageId, lpBuffer, nSize, Arguments);
 	}
 
-	internal static ATL.er* but(CStringArray* a, int nIndex)
+	internal static ATL.CString* ElementAt(CStringArray* a, int nIndex)
 	{
 		// Both negative indices and indices at or past m_nSize throw, so the returned pointer is
 		// always inside m_pData.
@@ -383,9 +363,9 @@ internal unsafe partial class Module1
 		return a->m_pData + nIndex;
 	}
 
-	internal static ATL.er* buu(CStringArray* a, int nIndex) => but(a, nIndex);
+	internal static ATL.CString* GetAt(CStringArray* a, int nIndex) => ElementAt(a, nIndex);
 
-	internal static int buv(CStringArray* a) => a->m_nSize;
+	internal static int GetSize(CStringArray* a) => a->m_nSize;
 
 	internal static char* wmemset(char* _S, [MarshalAs(UnmanagedType.U2)] char _C, UINT _N)
 	{
@@ -404,10 +384,10 @@ internal unsafe partial class Module1
 				return *(ushort*)_S1 < *(ushort*)_S2 ? -1 : +1;
 		return 0;
 	}
-	internal static char* buw(ATL.CComBSTR* a) { return a->m_str; }
-	internal static void bux(ATL.CComBSTR* a) => SysFreeString(a->m_str);
+	internal static char* GetBSTR(ATL.CComBSTR* a) { return a->m_str; }
+	internal static void Destruct(ATL.CComBSTR* a) => SysFreeString(a->m_str);
 
-	internal static void buy(int hr)
+	internal static void AtlThrow(int hr)
 	{
 		// E_OUTOFMEMORY maps to the MFC memory exception. Every other HRESULT is thrown as an OLE
 		// exception.
@@ -417,164 +397,164 @@ internal unsafe partial class Module1
 			AfxThrowOleException(hr);
 	}
 
-	internal static void bvj(ATL.op* a) => bwj((ATL.ot*)a);
-    internal static void bvk(ATL.oq* a) => bwo((ATL.ov*)a);
-    internal static void bvl(ATL.os* a) => bwt((ATL.ox*)a);
+	internal static void Destruct(ATL.CComPtr<IUnknown>* a) => Destruct((ATL.CComPtrBase<IUnknown>*)a);
+    internal static void Destruct(ATL.CComPtr<IPropertyDescriptionList>* a) => Destruct((ATL.CComPtrBase<IPropertyDescriptionList>*)a);
+    internal static void Destruct(ATL.CComPtr<IPropertyDescription>* a) => Destruct((ATL.CComPtrBase<IPropertyDescription>*)a);
 
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool bvm(CCsSystemProperty* a)
+    internal static bool HasAnyProperty(CCsSystemProperty* a)
     {
         // The map at byte offset 4 holds the entries. This is true as soon as it has any.
-        return (bxc((oz*)((nint)a + 4)) > 0);
+        return (GetCount((CMap*)((nint)a + 4)) > 0);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool bvo(CCsSystemProperty* a, char* lpszCanonicalName)
+    internal static bool HasProperty(CCsSystemProperty* a, char* lpszCanonicalName)
     {
-        return (bvt(a, lpszCanonicalName) != null);
+        return (GetDescription(a, lpszCanonicalName) != null);
     }
 
-    internal static PROPDESC_DISPLAYTYPE bvq(CCsSystemProperty* a, char* lpszCanonicalName)
+    internal static PROPDESC_DISPLAYTYPE GetDisplayType(CCsSystemProperty* a, char* lpszCanonicalName)
     {
-        return bvy(a, bvt(a, lpszCanonicalName));
+        return GetDisplayType(a, GetDescription(a, lpszCanonicalName));
     }
 
-    internal static PROPDESC_DISPLAYTYPE bwf(CCsSystemPropertyXP* a, char* lpszCanonicalName)
+    internal static PROPDESC_DISPLAYTYPE GetDisplayType(CCsSystemPropertyXP* a, char* lpszCanonicalName)
     {
-        return bvq((CCsSystemProperty*)a, lpszCanonicalName);
+        return GetDisplayType((CCsSystemProperty*)a, lpszCanonicalName);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool bwg(CCsSystemPropertyXP* a, char* lpszCanonicalName)
+    internal static bool IsNumeric(CCsSystemPropertyXP* a, char* lpszCanonicalName)
     {
         bool bNumeric;
-        if (bvr((CCsSystemProperty*)a, lpszCanonicalName))
+        if (IsNumeric((CCsSystemProperty*)a, lpszCanonicalName))
             bNumeric = true;
         else
         {
-            // A positive count counts as numeric only up to 11. Zero or less falls through to
-            // false.
-            int count = bwh(a, lpszCanonicalName);
-            if (count > 0)
-                return count <= 11;
+            // A positive variant type counts as numeric only up to 11. Zero or less falls through
+            // to false.
+            int vt = GetPropertyType(a, lpszCanonicalName);
+            if (vt > 0)
+                return vt <= 11;
             bNumeric = false;
         }
         return bNumeric;
     }
 
-    internal static ATL.op* bwi(ATL.op* a)
+    internal static ATL.CComPtr<IUnknown>* Construct(ATL.CComPtr<IUnknown>* a)
     {
-        bwy((ATL.ot*)a);
+        Construct((ATL.CComPtrBase<IUnknown>*)a);
         return a;
     }
     
-    internal static ATL.ou* bwk(ATL.ot* a) => a->m_pObject;
+    internal static ATL._NoAddRefReleaseOnCComPtr<IUnknown>* Dereference(ATL.CComPtrBase<IUnknown>* a) => (ATL._NoAddRefReleaseOnCComPtr<IUnknown>*)a->m_pObject;
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool bwl(ATL.ot* a) => a->m_pObject == null;
+    internal static bool IsNull(ATL.CComPtrBase<IUnknown>* a) => a->m_pObject == null;
 
-    internal static ATL.oq* bwn(ATL.oq* a)
+    internal static ATL.CComPtr<IPropertyDescriptionList>* Construct(ATL.CComPtr<IPropertyDescriptionList>* a)
     {
-        bwz((ATL.ov*)a);
+        Construct((ATL.CComPtrBase<IPropertyDescriptionList>*)a);
         return a;
     }
 
-    internal static IPropertyDescriptionList** bwp(ATL.ov* a) => (IPropertyDescriptionList**)a;
+    internal static IPropertyDescriptionList** AddressOf(ATL.CComPtrBase<IPropertyDescriptionList>* a) => (IPropertyDescriptionList**)a;
 
-    internal static ATL.ow* bwq(ATL.ov* a) => a->m_pObject;
+    internal static ATL._NoAddRefReleaseOnCComPtr<IPropertyDescriptionList>* Dereference(ATL.CComPtrBase<IPropertyDescriptionList>* a) => (ATL._NoAddRefReleaseOnCComPtr<IPropertyDescriptionList>*)a->m_pObject;
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool bwr(ATL.ov* a) => a->m_pObject == null;
+    internal static bool IsNull(ATL.CComPtrBase<IPropertyDescriptionList>* a) => a->m_pObject == null;
 
 
-    internal static ATL.os* bws(ATL.os* a)
+    internal static ATL.CComPtr<IPropertyDescription>* Construct(ATL.CComPtr<IPropertyDescription>* a)
     {
-        bxa((ATL.ox*)a);
+        Construct((ATL.CComPtrBase<IPropertyDescription>*)a);
         return a;
     }
 
-    internal static IPropertyDescription* bwu(ATL.ox* a) => a->m_pObject;
+    internal static IPropertyDescription* GetInterface(ATL.CComPtrBase<IPropertyDescription>* a) => a->m_pObject;
 
-    internal static IPropertyDescription** bwv(ATL.ox* a) => (IPropertyDescription**)a;
+    internal static IPropertyDescription** AddressOf(ATL.CComPtrBase<IPropertyDescription>* a) => (IPropertyDescription**)a;
 
-    internal static ATL.oy* bww(ATL.ox* a) => (ATL.oy*)a->m_pObject;
+    internal static ATL._NoAddRefReleaseOnCComPtr<IPropertyDescription>* Dereference(ATL.CComPtrBase<IPropertyDescription>* a) => (ATL._NoAddRefReleaseOnCComPtr<IPropertyDescription>*)a->m_pObject;
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool bwx(ATL.ox* a) => a->m_pObject == null;
+    internal static bool IsNull(ATL.CComPtrBase<IPropertyDescription>* a) => a->m_pObject == null;
 	
-	internal static ATL.ot* bwy(ATL.ot* a)
+	internal static ATL.CComPtrBase<IUnknown>* Construct(ATL.CComPtrBase<IUnknown>* a)
 	{
 	    a->m_pObject = null;
 		return a;
 	}
 
-	internal static ATL.ov* bwz(ATL.ov* a)
+	internal static ATL.CComPtrBase<IPropertyDescriptionList>* Construct(ATL.CComPtrBase<IPropertyDescriptionList>* a)
 	{
 	    a->m_pObject = null;
 		return a;
 	}
 
-	internal static ATL.ox* bxa(ATL.ox* a)
+	internal static ATL.CComPtrBase<IPropertyDescription>* Construct(ATL.CComPtrBase<IPropertyDescription>* a)
 	{
 	    a->m_pObject = null;
 		return a;
 	}
 
-    internal static int bxc(oz* a) => a->m_nCount;
+    internal static int GetCount(CMap* a) => a->m_nCount;
 
-    internal static void bxe(oz* a, char* key, IPropertyDescription* newValue)
+    internal static void SetAt(CMap* a, char* key, IPropertyDescription* newValue)
     {
-	    bxp(bxs(a, key), newValue);
+	    Assign(GetOrInsert(a, key), newValue);
     }
     
     /// <summary>
     /// The value is a start-position marker, not a real address: any non-null value means there are
     /// entries, and null means the map is empty. Never dereference it.
     /// </summary>
-    internal static __POSITION* bxg(oz* a) => a->m_nCount != 0 ? (__POSITION*)(-1) : null;
+    internal static __POSITION* GetStartPosition(CMap* a) => a->m_nCount != 0 ? (__POSITION*)(-1) : null;
 
-    internal static void** bxk(IPropertyDescriptionList** pp) => (void**)pp;
+    internal static void** IID_PPV_ARGS_Helper(IPropertyDescriptionList** pp) => (void**)pp;
 
-    internal static void** bxl(IPropertyDescription** pp) => (void**)pp;
+    internal static void** IID_PPV_ARGS_Helper(IPropertyDescription** pp) => (void**)pp;
     
-    internal static void bxn(oz.CAssoc* pAssocRet)
+    internal static void Destruct(CMap.CAssoc* pAssocRet)
     {
-        bxo((oz.CPair*)pAssocRet);
+        Destruct((CMap.CPair*)pAssocRet);
     }
 
-    internal static IPropertyDescription* bxp(ATL.os* a, IPropertyDescription* lp)
+    internal static IPropertyDescription* Assign(ATL.CComPtr<IPropertyDescription>* a, IPropertyDescription* lp)
     {
-        // When the same pointer is already held, bdw is skipped and the current pointer is
-        // returned unchanged.
-        return bxq((ATL.ox*)a, lp) ? (IPropertyDescription*)bdw((IUnknown**)a, (IUnknown*)lp) : bwu((ATL.ox*)a);
+        // When the same pointer is already held, AtlComPtrAssign is skipped and the current
+        // pointer is returned unchanged.
+        return IsNotEqual((ATL.CComPtrBase<IPropertyDescription>*)a, lp) ? (IPropertyDescription*)AtlComPtrAssign((IUnknown**)a, (IUnknown*)lp) : GetInterface((ATL.CComPtrBase<IPropertyDescription>*)a);
     }
 
-    internal static IPropertyDescription* bxp(ATL.os* a, ATL.os* lp)
+    internal static IPropertyDescription* Assign(ATL.CComPtr<IPropertyDescription>* a, ATL.CComPtr<IPropertyDescription>* lp)
     {
-        return bxq((ATL.ox*)a, bwu((ATL.ox*)lp)) ? (IPropertyDescription*)bdw((IUnknown**)a, (IUnknown*)bwu((ATL.ox*)lp)) : bwu((ATL.ox*)a);
-    }
-
-    [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool bxq(ATL.ox* a, IPropertyDescription* pT)
-    {
-        return !bxr(a, pT);
+        return IsNotEqual((ATL.CComPtrBase<IPropertyDescription>*)a, GetInterface((ATL.CComPtrBase<IPropertyDescription>*)lp)) ? (IPropertyDescription*)AtlComPtrAssign((IUnknown**)a, (IUnknown*)GetInterface((ATL.CComPtrBase<IPropertyDescription>*)lp)) : GetInterface((ATL.CComPtrBase<IPropertyDescription>*)a);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool bxr(ATL.ox* a, IPropertyDescription* pT)
+    internal static bool IsNotEqual(ATL.CComPtrBase<IPropertyDescription>* a, IPropertyDescription* pT)
     {
-        return bwu(a) == pT;
+        return !IsEqual(a, pT);
     }
 
-    internal static void bxu(CArchive* ar, ATL.os* pElements, int nCount)
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool IsEqual(ATL.CComPtrBase<IPropertyDescription>* a, IPropertyDescription* pT)
+    {
+        return GetInterface(a) == pT;
+    }
+
+    internal static void SerializeElements(CArchive* ar, ATL.CComPtr<IPropertyDescription>* pElements, int nCount)
     {
 	    // A null buffer is accepted only for a count of 0, in which case neither loop runs.
 	    if (nCount != 0 && pElements == null)
 		    AfxThrowInvalidArgException();
 
 	    // default is bitwise read/write
-	    if (byf(ar) != 0)
+	    if (IsStoring(ar) != 0)
 	    {
 		    // Write data in chunks of at most INT_MAX / 4 elements.
 		    const UINT nMaxBlock = int.MaxValue / 4;
@@ -586,10 +566,10 @@ internal unsafe partial class Module1
 			    // 63,129,089.
 			    UINT nWriteThisTime = (nWritten < nMaxBlock) ? nWritten : nMaxBlock;
 
-			    cjx(ar, (void*)pElements, nWriteThisTime * 4);
+			    Write(ar, (void*)pElements, nWriteThisTime * 4);
 
 			    nWritten -= nWriteThisTime;
-			    pElements = (ATL.os*)((nint)pElements + (int)(nWriteThisTime * 4));
+			    pElements = (ATL.CComPtr<IPropertyDescription>*)((nint)pElements + (int)(nWriteThisTime * 4));
 		    }
 	    }
 	    else
@@ -600,74 +580,72 @@ internal unsafe partial class Module1
 		    for (UINT nRead = (UINT)nCount; nRead > 0; )
 		    {
 			    UINT nReadThisTime = (nRead < nMaxBlock) ? nRead : nMaxBlock;
-			    byd(ar, (void*)pElements, nReadThisTime * 4);
+			    EnsureRead(ar, (void*)pElements, nReadThisTime * 4);
 
 			    nRead -= nReadThisTime;
-			    pElements = (ATL.os*)((nint)pElements + (int)(nReadThisTime * 4));
+			    pElements = (ATL.CComPtr<IPropertyDescription>*)((nint)pElements + (int)(nReadThisTime * 4));
 		    }
 	    }
     }
 
-    internal static void bxv(oz* a, UINT hashSize, BOOL bAllocNow)
+    internal static void InitHashTable(CMap* a, UINT hashSize, BOOL bAllocNow)
     {
         // The old table is freed before sizing so that a reinit never leaks it.
         if (a->m_pHashTable != null)
 	    {
-            cig(a->m_pHashTable);
+            delete(a->m_pHashTable);
             a->m_pHashTable = null;
 	    }
 
 	    if (bAllocNow != 0)
 	    {
-            oz.CAssoc** result;
 		    // Saturates instead of wrapping: a table of up to uint.MaxValue bytes of bucket
 		    // pointers is asked for as it is, and anything larger asks for uint.MaxValue bytes so
 		    // it never gets a small buffer.
-		    UINT num = hashSize <= uint.MaxValue / (UINT)sizeof(oz.CAssoc*) ? hashSize * (UINT)sizeof(oz.CAssoc*) : uint.MaxValue;
-            result = (oz.CAssoc**)cjv(num);
-            a->m_pHashTable = result;
+		    UINT num = hashSize <= uint.MaxValue / (UINT)sizeof(CMap.CAssoc*) ? hashSize * (UINT)sizeof(CMap.CAssoc*) : uint.MaxValue;
+            a->m_pHashTable = (CMap.CAssoc**)@new(num);
 
 		    if (a->m_pHashTable == null)
 			    AfxThrowInvalidArgException();
 
 		    // Every bucket starts out null, meaning empty.
-		    memset(a->m_pHashTable, 0, hashSize * (UINT)sizeof(oz.CAssoc*));
+		    memset(a->m_pHashTable, 0, hashSize * (UINT)sizeof(CMap.CAssoc*));
 	    }
 
 	    // The size is recorded even when bAllocNow is 0 and m_pHashTable stays null.
 	    a->m_nHashTableSize = (int)hashSize;
     }
 
-    internal static int bxx(ATL.er* pElement1, char** pElement2)
+    internal static int CompareElements(ATL.CString* pElement1, char** pElement2)
     {
 	    if (pElement1 == null || pElement2 == null)
 		    AfxThrowInvalidArgException();
 
-	    // Throws on either null and otherwise maps bhl's result to 1 or 0.
-	    return bhl(pElement1, *pElement2) ? 1 : 0;
+	    // Throws on either null and otherwise maps IsEqual's result to 1 or 0.
+	    return IsEqual(pElement1, *pElement2) ? 1 : 0;
     }
 
-    internal static oz.CAssoc* bxy(oz.CAssoc* pRetValue, char* key)
+    internal static CMap.CAssoc* Construct(CMap.CAssoc* pRetValue, char* key)
     {
-        bxz((oz.CPair*)pRetValue, key);
+        Construct((CMap.CPair*)pRetValue, key);
 	    return pRetValue;
     }
 
-    internal static void bya(CObject* a, CDumpContext* dc)
+    internal static void Dump(CObject* a, CDumpContext* dc)
     {
     }
 
-    internal static void byb(CObject* a)
+    internal static void AssertValid(CObject* a)
     {
     }
 
-    internal static void* byc(CPlex* a) => &a->data;
+    internal static void* data(CPlex* a) => &a->data;
 
-    internal static void byd(CArchive* ar, void* lpBuf, UINT nCount)
+    internal static void EnsureRead(CArchive* ar, void* lpBuf, UINT nCount)
     {
         // Any short read throws, so the caller never gets a partly filled buffer back without an
         // exception.
-        UINT num = cjw(ar, lpBuf, nCount);
+        UINT num = Read(ar, lpBuf, nCount);
         if (num != nCount)
         {
             AfxThrowArchiveException(3, 0);
@@ -679,9 +657,9 @@ internal unsafe partial class Module1
         delete(p);
     }
 
-    internal static int byf(CArchive* a) => (a->m_nMode & 1) == 0 ? 1 : 0;
+    internal static int IsStoring(CArchive* a) => (a->m_nMode & 1) == 0 ? 1 : 0;
 
-    internal static void byg(CObject* a, CArchive* ar)
+    internal static void Serialize(CObject* a, CArchive* ar)
     {
     }
 
@@ -691,138 +669,138 @@ internal unsafe partial class Module1
 
     internal static CObject* byi(CObject* a) => a;
 
-    internal static int byj(CStringArray* a, char* newElement)
+    internal static int Add(CStringArray* a, char* newElement)
     {
         // Appends at the current end and returns the new element's index.
         int nIndex = a->m_nSize;
-        ckd(a, nIndex, newElement);
+        SetAtGrow(a, nIndex, newElement);
         return nIndex;
     }
 
-    internal static PROPDESC_TYPE_FLAGS byk(PROPDESC_TYPE_FLAGS a, PROPDESC_TYPE_FLAGS b)
+    internal static PROPDESC_TYPE_FLAGS BitwiseAnd(PROPDESC_TYPE_FLAGS a, PROPDESC_TYPE_FLAGS b)
     {
         return (PROPDESC_TYPE_FLAGS)((uint)a & (uint)b);
     }
 
-    internal static PROPDESC_VIEW_FLAGS byk(PROPDESC_VIEW_FLAGS a, PROPDESC_VIEW_FLAGS b)
+    internal static PROPDESC_VIEW_FLAGS BitwiseAnd(PROPDESC_VIEW_FLAGS a, PROPDESC_VIEW_FLAGS b)
     {
         return (PROPDESC_VIEW_FLAGS)((uint)a & (uint)b);
     }
 
-    internal static int byj(CStringArray* a, ATL.er* newElement)
+    internal static int Add(CStringArray* a, ATL.CString* newElement)
     {
         int nIndex = a->m_nSize;
-        ckd(a, nIndex, newElement);
+        SetAtGrow(a, nIndex, newElement);
         return nIndex;
     }
 
-    internal static void byn(ATL.ph* a)
+    internal static void Destruct(ATL.CComPtr<IStorage>* a)
     {
-        bys((ATL.pm*)a);
+        Destruct((ATL.CComPtrBase<IStorage>*)a);
     }
 
-    internal static void byo(ATL.pi* a)
+    internal static void Destruct(ATL.CComPtr<IPropertySetStorage>* a)
     {
-        byx((ATL.po*)a);
+        Destruct((ATL.CComPtrBase<IPropertySetStorage>*)a);
     }
 
-    internal static void byp(ATL.pj* a)
+    internal static void Destruct(ATL.CComPtr<IPropertyStorage>* a)
     {
-        bzc((ATL.pr*)a);
+        Destruct((ATL.CComPtrBase<IPropertyStorage>*)a);
     }
 
-    internal static void byq(ATL.pk* a)
+    internal static void Destruct(ATL.CComPtr<IEnumSTATPROPSTG>* a)
     {
-        bzh((ATL.pt*)a);
+        Destruct((ATL.CComPtrBase<IEnumSTATPROPSTG>*)a);
     }
 
-    internal static ATL.ph* byr(ATL.ph* a)
+    internal static ATL.CComPtr<IStorage>* Construct(ATL.CComPtr<IStorage>* a)
     {
-        bzl((ATL.pm*)a);
+        Construct((ATL.CComPtrBase<IStorage>*)a);
         return a;
     }
 
-    internal static IStorage** byt(ATL.pm* a) => (IStorage**)a;
+    internal static IStorage** AddressOf(ATL.CComPtrBase<IStorage>* a) => (IStorage**)a;
 
-    internal static ATL.pn* byu(ATL.pm* a) => a->m_pObject;
+    internal static ATL._NoAddRefReleaseOnCComPtr<IStorage>* Dereference(ATL.CComPtrBase<IStorage>* a) => (ATL._NoAddRefReleaseOnCComPtr<IStorage>*)a->m_pObject;
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool byv(ATL.pm* a) => a->m_pObject == null;
+    internal static bool IsNull(ATL.CComPtrBase<IStorage>* a) => a->m_pObject == null;
 
-    internal static ATL.pi* byw(ATL.pi* a)
+    internal static ATL.CComPtr<IPropertySetStorage>* Construct(ATL.CComPtr<IPropertySetStorage>* a)
     {
-        bzm((ATL.po*)a);
+        Construct((ATL.CComPtrBase<IPropertySetStorage>*)a);
         return a;
     }
 
-    internal static IPropertySetStorage** byy(ATL.po* a) => (IPropertySetStorage**)a;
+    internal static IPropertySetStorage** AddressOf(ATL.CComPtrBase<IPropertySetStorage>* a) => (IPropertySetStorage**)a;
 
-    internal static ATL.pq* byz(ATL.po* a) => a->m_pObject;
+    internal static ATL._NoAddRefReleaseOnCComPtr<IPropertySetStorage>* Dereference(ATL.CComPtrBase<IPropertySetStorage>* a) => (ATL._NoAddRefReleaseOnCComPtr<IPropertySetStorage>*)a->m_pObject;
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool bza(ATL.po* a) => a->m_pObject == null;
+    internal static bool IsNull(ATL.CComPtrBase<IPropertySetStorage>* a) => a->m_pObject == null;
 
-    internal static ATL.pj* bzb(ATL.pj* a)
+    internal static ATL.CComPtr<IPropertyStorage>* Construct(ATL.CComPtr<IPropertyStorage>* a)
     {
-        bzn((ATL.pr*)a);
+        Construct((ATL.CComPtrBase<IPropertyStorage>*)a);
         return a;
     }
 
-    internal static IPropertyStorage** bzd(ATL.pr* a) => (IPropertyStorage**)a;
+    internal static IPropertyStorage** AddressOf(ATL.CComPtrBase<IPropertyStorage>* a) => (IPropertyStorage**)a;
 
-    internal static ATL.ps* bze(ATL.pr* a) => a->m_pObject;
+    internal static ATL._NoAddRefReleaseOnCComPtr<IPropertyStorage>* Dereference(ATL.CComPtrBase<IPropertyStorage>* a) => (ATL._NoAddRefReleaseOnCComPtr<IPropertyStorage>*)a->m_pObject;
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool bzf(ATL.pr* a) => a->m_pObject == null;
+    internal static bool IsNull(ATL.CComPtrBase<IPropertyStorage>* a) => a->m_pObject == null;
 
-    internal static ATL.pk* bzg(ATL.pk* a)
+    internal static ATL.CComPtr<IEnumSTATPROPSTG>* Construct(ATL.CComPtr<IEnumSTATPROPSTG>* a)
     {
-        bzo((ATL.pt*)a);
+        Construct((ATL.CComPtrBase<IEnumSTATPROPSTG>*)a);
         return a;
     }
 
-    internal static IEnumSTATPROPSTG** bzj(ATL.pt* a) => (IEnumSTATPROPSTG**)(&a->m_pObject);
+    internal static IEnumSTATPROPSTG** AddressOf(ATL.CComPtrBase<IEnumSTATPROPSTG>* a) => (IEnumSTATPROPSTG**)(&a->m_pObject);
 
-    internal static IEnumSTATPROPSTG* bzi(ATL.pt* a) => a->m_pObject;
+    internal static IEnumSTATPROPSTG* GetInterface(ATL.CComPtrBase<IEnumSTATPROPSTG>* a) => a->m_pObject;
 
-    internal static ATL.pu* bzk(ATL.pt* a) => (ATL.pu*)a->m_pObject;
+    internal static ATL._NoAddRefReleaseOnCComPtr<IEnumSTATPROPSTG>* Dereference(ATL.CComPtrBase<IEnumSTATPROPSTG>* a) => (ATL._NoAddRefReleaseOnCComPtr<IEnumSTATPROPSTG>*)a->m_pObject;
 
-    internal static ATL.pm* bzl(ATL.pm* a)
+    internal static ATL.CComPtrBase<IStorage>* Construct(ATL.CComPtrBase<IStorage>* a)
     {
 	    a->m_pObject = null;
 	    return a;
     }
 
-    internal static ATL.po* bzm(ATL.po* a)
+    internal static ATL.CComPtrBase<IPropertySetStorage>* Construct(ATL.CComPtrBase<IPropertySetStorage>* a)
     {
 	    a->m_pObject = null;
 	    return a;
     }
 
-    internal static ATL.pr* bzn(ATL.pr* a)
+    internal static ATL.CComPtrBase<IPropertyStorage>* Construct(ATL.CComPtrBase<IPropertyStorage>* a)
     {
 	    a->m_pObject = null;
 	    return a;
     }
 
-    internal static ATL.pt* bzo(ATL.pt* a)
+    internal static ATL.CComPtrBase<IEnumSTATPROPSTG>* Construct(ATL.CComPtrBase<IEnumSTATPROPSTG>* a)
     {
 	    a->m_pObject = null;
 	    return a;
     }
 
-    internal static IAtlStringMgr* bzp() => AfxGetStringManager();
+    internal static IAtlStringMgr* GetDefaultManager() => AfxGetStringManager();
 
-    internal static COleDateTime.DateTimeStatus bzr(ATL.COleDateTime* a)
+    internal static COleDateTime.DateTimeStatus GetStatus(ATL.COleDateTime* a)
     {
         return a->m_status;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool bzs(ATL.COleDateTime* a, _SYSTEMTIME* sysTime)
+    internal static bool GetAsSystemTime(ATL.COleDateTime* a, _SYSTEMTIME* sysTime)
     {
         // Only a valid date is converted. Any other status returns false without touching sysTime.
-        return (bzr(a) == COleDateTime.DateTimeStatus.valid) && VariantTimeToSystemTime(a->m_dt, sysTime) != 0;
+        return (GetStatus(a) == COleDateTime.DateTimeStatus.valid) && VariantTimeToSystemTime(a->m_dt, sysTime) != 0;
     }
 
     internal static void bzz(CLicense* a)
@@ -852,49 +830,47 @@ internal unsafe partial class Module1
             return true;
     }
 
-    internal static std.cy* car(std.cy* a, std.cy* _Right)
+    internal static std.wstring* move_assign(std.wstring* a, std.wstring* _Right)
     {
-        return bif(a, cau(_Right));
+        return assign(a, forward(_Right));
     }
 
-    internal static std.cy* clh(std.cy* a, std.cy* b)
+    internal static std.wstring* copy_assign(std.wstring* a, std.wstring* b)
     {
-        return cli(a, b);
+        return assign(a, b);
     }
 
-    internal static std.hw* cas(std.cy* a, std.hw* _Dest)
+    internal static std.allocator* get_allocator(std.wstring* a, std.allocator* _Dest)
     {
-        // The std.hw member at byte offset 0x18 is copied into _Dest, which is also the return
-        // value.
-        bcu(_Dest, (std.hw*)((nint)a + (nint)0x18));
+        // The std.allocator member at byte offset 0x18 is copied into _Dest, which is also the
+        // return value.
+        Construct(_Dest, (std.allocator*)((nint)a + 0x18));
         return _Dest;
     }
 
-    internal static std.cy* cli(std.cy* a, std.cy* _Right)
+    internal static std.wstring* assign(std.wstring* a, std.wstring* _Right)
     {
-        return bif(a, _Right, 0u, akk);
+        return assign(a, _Right, 0u, npos);
     }
 
-    internal static std.hw* cat(std.hw* _Arg)
+    internal static std.allocator* forward(std.allocator* _Arg)
     {
-        std.hw* result = _Arg;
-        return result;
+        return _Arg;
     }
 
-    internal static std.cy* cau(std.cy* _Arg)
+    internal static std.wstring* forward(std.wstring* _Arg)
     {
-        std.cy* result = _Arg;
-        return result;
-    }
-
-    [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool cav(std.hw* _Left, std.hw* a)
-    {
-        return !caw(_Left, a);
+        return _Arg;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool caw(std.hw* a, std.hw* b)
+    internal static bool IsNotEqual(std.allocator* _Left, std.allocator* a)
+    {
+        return !IsEqual(_Left, a);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool IsEqual(std.allocator* a, std.allocator* b)
     {
         return true;
     }
@@ -908,7 +884,7 @@ internal unsafe partial class Module1
         a->hInst = null;
     }
 
-    internal static int cbk(CComCriticalSection* a)
+    internal static int Term(CComCriticalSection* a)
     {
         // This always reports 0. The section must not be used after this call.
         DeleteCriticalSection((_RTL_CRITICAL_SECTION*)a);
@@ -916,7 +892,7 @@ internal unsafe partial class Module1
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    internal static ATL.qe* cbl(ATL.qe* a, ATL.qe* lp)
+    internal static ATL.qe* Assign(ATL.qe* a, ATL.qe* lp)
     {
         cdo((ATL.se*)a, *(int*)lp);
         return a;

@@ -1,5 +1,5 @@
 // Stand-in for the MFC types and runtime calls that Module1 uses: CObject, CArchive, CPlex,
-// CStringArray, the string-to-interface map (oz), COleVariant, COleCurrency, CComCriticalSection
+// CStringArray, the string-to-interface map (CMap), COleVariant, COleCurrency, CComCriticalSection
 // and the Afx calls. Members only as Module1 (and the map's own users) touch them.
 using System;
 using System.IO;
@@ -25,12 +25,12 @@ internal unsafe struct CPlex
 
 internal unsafe struct CStringArray
 {
-    internal ATL.er* m_pData;
+    internal ATL.CString* m_pData;
     internal int m_nSize;
 }
 
 /// <summary>Map from a CString key to an IPropertyDescription smart pointer (CMap).</summary>
-internal unsafe struct oz
+internal unsafe struct CMap
 {
     internal CAssoc** m_pHashTable;
     internal int m_nHashTableSize;
@@ -38,8 +38,8 @@ internal unsafe struct oz
 
     internal struct CPair
     {
-        internal ATL.er key;
-        internal ATL.os value;
+        internal ATL.CString key;
+        internal ATL.CComPtr<IPropertyDescription> value;
     }
 
     internal struct CAssoc
@@ -94,7 +94,7 @@ internal unsafe partial class Module1
         return s_pStringMgr;
     }
 
-    internal static void cjx(CArchive* ar, void* lpBuf, uint nMax)
+    internal static void Write(CArchive* ar, void* lpBuf, uint nMax)
     {
         if (ar->m_lpBufMax - ar->m_lpBufCur < nMax)
             AfxThrowArchiveException(1, 0);
@@ -102,7 +102,7 @@ internal unsafe partial class Module1
         ar->m_lpBufCur += nMax;
     }
 
-    internal static uint cjw(CArchive* ar, void* lpBuf, uint nMax)
+    internal static uint Read(CArchive* ar, void* lpBuf, uint nMax)
     {
         uint nRead = (uint)Math.Min(nMax, ar->m_lpBufMax - ar->m_lpBufCur);
         memmove(lpBuf, ar->m_lpBufCur, nRead);
@@ -111,28 +111,28 @@ internal unsafe partial class Module1
     }
 
     /// <summary>CStringArray::SetAtGrow for text.</summary>
-    internal static void ckd(CStringArray* a, int nIndex, char* newElement)
+    internal static void SetAtGrow(CStringArray* a, int nIndex, char* newElement)
     {
         if (nIndex < 0)
             AfxThrowInvalidArgException();
         if (nIndex >= a->m_nSize)
         {
-            ATL.er* pNewData = (ATL.er*)calloc((nuint)(nIndex + 1), (nuint)sizeof(ATL.er));
+            ATL.CString* pNewData = (ATL.CString*)calloc((nuint)(nIndex + 1), (nuint)sizeof(ATL.CString));
             if (a->m_pData != null)
             {
-                memmove(pNewData, a->m_pData, (uint)(a->m_nSize * sizeof(ATL.er)));
-                cig(a->m_pData);
+                memmove(pNewData, a->m_pData, (uint)(a->m_nSize * sizeof(ATL.CString)));
+                delete(a->m_pData);
             }
             a->m_pData = pNewData;
             a->m_nSize = nIndex + 1;
         }
-        erSet(a->m_pData + nIndex, newElement);
+        Assign(a->m_pData + nIndex, newElement);
     }
 
-    internal static void ckd(CStringArray* a, int nIndex, ATL.er* newElement) => ckd(a, nIndex, newElement->m_pszData);
+    internal static void SetAtGrow(CStringArray* a, int nIndex, ATL.CString* newElement) => SetAtGrow(a, nIndex, newElement->m_pszData);
 
     /// <summary>The map's constructor: empty, with the default hash size of 17.</summary>
-    internal static oz* ozConstruct(oz* a)
+    internal static CMap* Construct(CMap* a)
     {
         a->m_pHashTable = null;
         a->m_nHashTableSize = 17;
@@ -140,7 +140,7 @@ internal unsafe partial class Module1
         return a;
     }
 
-    private static uint ozHashKey(char* key)
+    private static uint HashKey(char* key)
     {
         uint nHash = 0;
         while (*key != '\0')
@@ -149,36 +149,36 @@ internal unsafe partial class Module1
     }
 
     /// <summary>GetAssocAt: the pair stored under key, or null; *pnHash gets key's bucket.</summary>
-    private static oz.CAssoc* ozGetAssocAt(oz* a, char* key, uint* pnHash)
+    private static CMap.CAssoc* GetAssocAt(CMap* a, char* key, uint* pnHash)
     {
-        *pnHash = ozHashKey(key) % (uint)a->m_nHashTableSize;
+        *pnHash = HashKey(key) % (uint)a->m_nHashTableSize;
         if (a->m_pHashTable == null)
             return null;
-        for (oz.CAssoc* pAssoc = a->m_pHashTable[*pnHash]; pAssoc != null; pAssoc = pAssoc->pNext)
-            if (bxx(&pAssoc->pair.key, &key) != 0)
+        for (CMap.CAssoc* pAssoc = a->m_pHashTable[*pnHash]; pAssoc != null; pAssoc = pAssoc->pNext)
+            if (CompareElements(&pAssoc->pair.key, &key) != 0)
                 return pAssoc;
         return null;
     }
 
     /// <summary>The value stored under key, or null; never inserts.</summary>
-    internal static ATL.os* ozLookup(oz* a, char* key)
+    internal static ATL.CComPtr<IPropertyDescription>* Lookup(CMap* a, char* key)
     {
         uint nHash;
-        oz.CAssoc* pAssoc = ozGetAssocAt(a, key, &nHash);
+        CMap.CAssoc* pAssoc = GetAssocAt(a, key, &nHash);
         return pAssoc != null ? &pAssoc->pair.value : null;
     }
 
     /// <summary>operator[]: the value stored under key, inserted empty when missing.</summary>
-    internal static ATL.os* bxs(oz* a, char* key)
+    internal static ATL.CComPtr<IPropertyDescription>* GetOrInsert(CMap* a, char* key)
     {
         uint nHash;
-        oz.CAssoc* pAssoc = ozGetAssocAt(a, key, &nHash);
+        CMap.CAssoc* pAssoc = GetAssocAt(a, key, &nHash);
         if (pAssoc != null)
             return &pAssoc->pair.value;
         if (a->m_pHashTable == null)
-            bxv(a, (uint)a->m_nHashTableSize, 1);
-        pAssoc = (oz.CAssoc*)calloc(1, (nuint)sizeof(oz.CAssoc));
-        bxy(pAssoc, key);
+            InitHashTable(a, (uint)a->m_nHashTableSize, 1);
+        pAssoc = (CMap.CAssoc*)calloc(1, (nuint)sizeof(CMap.CAssoc));
+        Construct(pAssoc, key);
         pAssoc->nHashValue = nHash;
         pAssoc->pNext = a->m_pHashTable[pAssoc->nHashValue];
         a->m_pHashTable[pAssoc->nHashValue] = pAssoc;
@@ -186,32 +186,32 @@ internal unsafe partial class Module1
         return &pAssoc->pair.value;
     }
 
-    internal static void bxz(oz.CPair* a, char* key) => erSet(&a->key, key);
+    internal static void Construct(CMap.CPair* a, char* key) => Assign(&a->key, key);
 
-    internal static void bxo(oz.CPair* a)
+    internal static void Destruct(CMap.CPair* a)
     {
-        bvl(&a->value);
+        Destruct(&a->value);
         if (a->key.m_pszData != null)
-            cig(a->key.m_pszData);
+            delete(a->key.m_pszData);
     }
 
     /// <summary>Destroys every pair and frees the hash table.</summary>
-    internal static void ozRemoveAll(oz* a)
+    internal static void RemoveAll(CMap* a)
     {
         if (a->m_pHashTable != null)
         {
             for (int i = 0; i < a->m_nHashTableSize; i++)
             {
-                for (oz.CAssoc* pAssoc = a->m_pHashTable[i]; pAssoc != null; )
+                for (CMap.CAssoc* pAssoc = a->m_pHashTable[i]; pAssoc != null; )
                 {
-                    oz.CAssoc* pNext = pAssoc->pNext;
-                    bxn(pAssoc);
-                    cig(pAssoc);
+                    CMap.CAssoc* pNext = pAssoc->pNext;
+                    Destruct(pAssoc);
+                    delete(pAssoc);
                     pAssoc = pNext;
                 }
             }
         }
-        bxv(a, (uint)a->m_nHashTableSize, 0);
+        InitHashTable(a, (uint)a->m_nHashTableSize, 0);
         a->m_nCount = 0;
     }
 }

@@ -80,7 +80,7 @@ internal unsafe partial class Module1
         IPropertyDescriptionList* pList = (IPropertyDescriptionList*)p;
         for (uint i = 0; i < pList->m_nCount; i++)
             pList->m_ppItems[i]->unk.Release();
-        cig(pList->m_ppItems);
+        delete(pList->m_ppItems);
     }
 
     /// <summary>Hands out a new list of every registered property description.</summary>
@@ -88,7 +88,7 @@ internal unsafe partial class Module1
     {
         IPropertyDescriptionList* pList = (IPropertyDescriptionList*)NewObject(sizeof(IPropertyDescriptionList), &FinalReleaseList);
         pList->m_nCount = (uint)s_registeredDescriptions.Length;
-        pList->m_ppItems = (IPropertyDescription**)cjv((uint)(s_registeredDescriptions.Length * sizeof(void*)));
+        pList->m_ppItems = (IPropertyDescription**)@new((uint)(s_registeredDescriptions.Length * sizeof(void*)));
         for (int i = 0; i < s_registeredDescriptions.Length; i++)
         {
             var entry = s_registeredDescriptions[i];

@@ -20,7 +20,7 @@ internal unsafe struct IUnknown
             {
                 if (m_pfnFinalRelease != null)
                     ((delegate*<IUnknown*, void>)m_pfnFinalRelease)(p);
-                Module1.cig(p);
+                Module1.delete(p);
             }
         }
         return (uint)cRef;

@@ -57,19 +57,19 @@ public unsafe class SearchManagerDllTests
         try
         {
             Assert.Equal(new[] { "System.ThumbnailCacheId" }, excluded.Keys);
-            Assert.True(Module1.bvm(pObject));
+            Assert.True(Module1.HasAnyProperty(pObject));
             fixed (char* size = "System.Size", title = "System.Title", hidden = "System.ThumbnailCacheId", unknown = "System.Unknown")
             {
-                Assert.True(Module1.bvo(pObject, size));
-                Assert.True(Module1.bvo(pObject, hidden));
-                Assert.False(Module1.bvo(pObject, unknown));
-                Assert.Equal(PROPDESC_DISPLAYTYPE.PDDT_NUMBER, Module1.bvq(pObject, size));
-                Assert.Equal(PROPDESC_DISPLAYTYPE.PDDT_STRING, Module1.bvq(pObject, title));
+                Assert.True(Module1.HasProperty(pObject, size));
+                Assert.True(Module1.HasProperty(pObject, hidden));
+                Assert.False(Module1.HasProperty(pObject, unknown));
+                Assert.Equal(PROPDESC_DISPLAYTYPE.PDDT_NUMBER, Module1.GetDisplayType(pObject, size));
+                Assert.Equal(PROPDESC_DISPLAYTYPE.PDDT_STRING, Module1.GetDisplayType(pObject, title));
 
                 var pXP = (CCsSystemPropertyXP*)pObject;
-                Assert.True(Module1.bwg(pXP, size));
-                Assert.False(Module1.bwg(pXP, title));   // a string type
-                Assert.False(Module1.bwg(pXP, unknown)); // VT_EMPTY
+                Assert.True(Module1.IsNumeric(pXP, size));
+                Assert.False(Module1.IsNumeric(pXP, title));   // a string type
+                Assert.False(Module1.IsNumeric(pXP, unknown)); // VT_EMPTY
             }
         }
         finally

@@ -43,37 +43,37 @@ namespace SearchManagerDll {
         /// </summary>
         internal static CCsSystemProperty* CreateObject(List<string> propertyList, Hashtable excludeList, List<string> defaultList) {
             CCsSystemProperty* pObject = Module1.NewSystemProperty();
-            ATL.oq spList;
-            Module1.bwn(&spList);
-            if (Module1.PSEnumeratePropertyDescriptions(PROPDESC_ENUMFILTER.PDEF_ALL, Module1.bxk(Module1.bwp((ATL.ov*)&spList))) >= 0) {
-                IPropertyDescriptionList* pList = *Module1.bwp((ATL.ov*)&spList);
+            ATL.CComPtr<IPropertyDescriptionList> spList;
+            Module1.Construct(&spList);
+            if (Module1.PSEnumeratePropertyDescriptions(PROPDESC_ENUMFILTER.PDEF_ALL, Module1.IID_PPV_ARGS_Helper(Module1.AddressOf((ATL.CComPtrBase<IPropertyDescriptionList>*)&spList))) >= 0) {
+                IPropertyDescriptionList* pList = *Module1.AddressOf((ATL.CComPtrBase<IPropertyDescriptionList>*)&spList);
                 uint count = 0;
                 pList->GetCount(&count);
                 for (uint i = 0; i < count; i++) {
-                    ATL.os spDesc;
-                    Module1.bws(&spDesc);
-                    if (pList->GetAt(i, Module1.bxl(Module1.bwv((ATL.ox*)&spDesc))) >= 0) {
-                        IPropertyDescription* pDesc = Module1.bwu((ATL.ox*)&spDesc);
+                    ATL.CComPtr<IPropertyDescription> spDesc;
+                    Module1.Construct(&spDesc);
+                    if (pList->GetAt(i, Module1.IID_PPV_ARGS_Helper(Module1.AddressOf((ATL.CComPtrBase<IPropertyDescription>*)&spDesc))) >= 0) {
+                        IPropertyDescription* pDesc = Module1.GetInterface((ATL.CComPtrBase<IPropertyDescription>*)&spDesc);
                         char* lpszName;
                         pDesc->GetCanonicalName(&lpszName);
-                        Module1.bxe(&pObject->m_mapProperty, lpszName, pDesc);
+                        Module1.SetAt(&pObject->m_mapProperty, lpszName, pDesc);
                         string name = new string(lpszName);
                         PROPDESC_TYPE_FLAGS typeFlags;
                         PROPDESC_VIEW_FLAGS viewFlags;
                         pDesc->GetTypeFlags(PROPDESC_TYPE_FLAGS.PDTF_MASK_ALL, &typeFlags);
                         pDesc->GetViewFlags(&viewFlags);
-                        if (Module1.byk(typeFlags, PROPDESC_TYPE_FLAGS.PDTF_ISVIEWABLE) == 0) {
+                        if (Module1.BitwiseAnd(typeFlags, PROPDESC_TYPE_FLAGS.PDTF_ISVIEWABLE) == 0) {
                             excludeList[name] = name;
                         } else {
                             propertyList.Add(name);
-                            if (Module1.byk(viewFlags, PROPDESC_VIEW_FLAGS.PDVF_SHOWBYDEFAULT) != 0)
+                            if (Module1.BitwiseAnd(viewFlags, PROPDESC_VIEW_FLAGS.PDVF_SHOWBYDEFAULT) != 0)
                                 defaultList.Add(name);
                         }
                     }
-                    Module1.bvl(&spDesc);
+                    Module1.Destruct(&spDesc);
                 }
             }
-            Module1.bvk(&spList);
+            Module1.Destruct(&spList);
             return pObject;
         }
 
