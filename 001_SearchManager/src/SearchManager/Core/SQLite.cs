@@ -147,7 +147,7 @@ namespace SearchManager.Core
 									case FileData.eDataType.eImage: {
 											ImageData imgdata = data as ImageData;
 											// サムネイルとアイコン
-											if( imgdata.Type < 3 ) imgdata.Result = cache.SetThumbnail( imgdata.Key, imgdata.Date, imgdata.Type, imgdata.Image );
+											if( imgdata.Type < ImageData.IMAGE_SMALL_TYPE ) imgdata.Result = cache.SetThumbnail( imgdata.Key, imgdata.Date, imgdata.Type, imgdata.Image );
 											else imgdata.Result = cache.SetIcon( imgdata.Key, imgdata.Date, imgdata.Image );
 											break;
 										}
