@@ -85,21 +85,18 @@ namespace SearchManagerDll {
         }
 
         public int GetCount() {
-            int count = this.m_PropertyList.Count;
-            return count;
+            return this.m_PropertyList.Count;
         }
 
         public string GetCanonicalName(int index) {
             // Valid indexes run from 0 to GetCount() - 1; others throw
             // ArgumentOutOfRangeException.
-            string result = this.m_PropertyList[index];
-            return result;
+            return this.m_PropertyList[index];
         }
 
         public List<string> GetDefaultPropertys() {
             // Hands back the stored list itself, so a caller's changes show up in later calls.
-            List<string> defaultList = this.m_DefaultList;
-            return defaultList;
+            return this.m_DefaultList;
         }
 
         /// <summary>
