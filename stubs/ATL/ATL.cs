@@ -48,13 +48,7 @@ internal unsafe partial class Module1
             ((IUnknown*)pObject)->Release();
     }
 
-    internal static void Destruct(ATL.CComPtrBase<IUnknown>* a) => ReleaseObject(a->m_pObject);
-    internal static void Destruct(ATL.CComPtrBase<IPropertyDescriptionList>* a) => ReleaseObject(a->m_pObject);
-    internal static void Destruct(ATL.CComPtrBase<IPropertyDescription>* a) => ReleaseObject(a->m_pObject);
-    internal static void Destruct(ATL.CComPtrBase<IStorage>* a) => ReleaseObject(a->m_pObject);
-    internal static void Destruct(ATL.CComPtrBase<IPropertySetStorage>* a) => ReleaseObject(a->m_pObject);
-    internal static void Destruct(ATL.CComPtrBase<IPropertyStorage>* a) => ReleaseObject(a->m_pObject);
-    internal static void Destruct(ATL.CComPtrBase<IEnumSTATPROPSTG>* a) => ReleaseObject(a->m_pObject);
+    internal static void Destruct<T>(ATL.CComPtrBase<T>* a) where T : unmanaged => ReleaseObject(a->m_pObject);
 
     /// <summary>SYSTEMTIME to an OLE Automation date; 0 when the time is not a valid date.</summary>
     internal static int AtlConvertSystemTimeToVariantTime(_SYSTEMTIME* lpSystemTime, double* pvtime)
